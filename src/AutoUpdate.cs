@@ -34,6 +34,7 @@ namespace AutoUpdate
         {
             s                = null;
             is_connected     = false;
+            ipaddress        = "";
         }
 
         public PatcherSocket(string hname, int p)
@@ -311,12 +312,19 @@ namespace AutoUpdate
             catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
+                str_status = e.Message;
+                return 0;
             }
 
             try
             {
                 /* recive a response first */
                 s.Receive(receive_bytes, receive_bytes.Length, 0);
+            }
+            catch (SocketException se)
+            {
+                str_status = se.Message;
+                return 0;
             }
             catch (System.IO.IOException ioe)
             {
@@ -355,7 +363,7 @@ namespace AutoUpdate
                         {
                             int pendingBytes = sendBuf.Length - isent;
                             byte[] newSendbuf = new byte[pendingBytes];
-                            sendBuf.CopyTo(newSendbuf, isent);
+                            Array.Copy(sendBuf, isent, newSendbuf, 0, pendingBytes);
                             isent = s.Send(newSendbuf, pendingBytes, 0);
                         }
                     }
@@ -385,6 +393,12 @@ namespace AutoUpdate
                     try
                     {
                         s.Send(sendBuf, sendBuf.Length, 0);
+                    }
+                    catch (SocketException se)
+                    {
+                        patchFile.close();
+                        str_status = se.Message;
+                        return 0;
                     }
                     catch (IOException ioe)
                     {
@@ -435,6 +449,11 @@ namespace AutoUpdate
                 }
 
                 b_recv = null;                
+            }
+            catch (SocketException se)
+            {
+                str_status = se.Message;
+                return 0;
             }
             catch (System.IO.IOException ioe)
             {
@@ -511,6 +530,7 @@ namespace AutoUpdate
                             }
                             catch (System.IO.IOException ioe)
                             {
+                                file_patch.close();
                                 return ioe.Message;
                             }
                             
@@ -530,19 +550,33 @@ namespace AutoUpdate
                         {
                             byte_sent += (int) last_block;
 
-                            ns.Write(sendBuf, 0, sendBuf.Length);
+                            try
+                            {
+                                ns.Write(sendBuf, 0, sendBuf.Length);
+                            }
+                            catch (System.IO.IOException ioe)
+                            {
+                                file_patch.close();
+                                return ioe.Message;
+                            }
                         }
 
                         str = "Last block Read File block   " + byte_sent + " block: " + number_sent_block;
                         Console.WriteLine(str);                        
                         number_sent_block++;
                     }
+                    file_patch.close();
 
                 }
             }
             catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
+                return e.Message;
+            }
+            finally
+            {
+                tcs.Close();
             }
 
             return null;
@@ -808,17 +842,18 @@ namespace AutoUpdate
             byte[] b_file = new byte[DATA_PACKET_SIZE];
             try
             {
-                /* recieve the file data */
-                total_file_bytes_recv = s.Receive(b_file, DATA_PACKET_SIZE, 0);
+                /* recieve the file data, up to the end of the connection */
+                while ((total_file_bytes_recv = s.Receive(b_file, DATA_PACKET_SIZE, 0)) > 0)
+                {
+                    string s_file = (ASCII.GetString(b_file, 0, total_file_bytes_recv));
+                    recvBuffer += s_file;
+                }
             }
             catch (Exception e3)
             {
                 Console.WriteLine(e3.ToString());
                 return null;
             }
-
-            string s_file = (ASCII.GetString(b_file, 0, total_file_bytes_recv));
-            recvBuffer += s_file;
 
             receive_bytes = null;
             b_file        = null;
@@ -943,7 +978,7 @@ namespace AutoUpdate
             }
             catch (System.IO.IOException e)
             {
-                Console.WriteLine("size exception: %s\n", e.Message);
+                Console.WriteLine("size exception: {0}\n", e.Message);
                 retval = 0;
             }
             fi = null;
@@ -994,7 +1029,11 @@ namespace AutoUpdate
             encryptedBytes = memoryStream.ToArray();
 
             lib_file out_patch = new lib_file(out_file);
-            out_patch.creat();
+            if (out_patch.creat() != null)
+            {
+                infile.close();
+                return 0;
+            }
             out_patch.write(encryptedBytes, encryptedBytes.Length);
             out_patch.close();
             out_patch = null;
@@ -1050,7 +1089,11 @@ namespace AutoUpdate
             decryptedBytes = memoryStream.ToArray();
 
             lib_file out_patch = new lib_file(out_file);
-            out_patch.creat();
+            if (out_patch.creat() != null)
+            {
+                infile.close();
+                return 0;
+            }
             out_patch.write(decryptedBytes, decryptedBytes.Length);
             out_patch.close();
             out_patch = null;

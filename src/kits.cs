@@ -66,13 +66,15 @@ namespace AutoUpdate
 					int ostatus = f.open(out chk);
 					if (ostatus != 0)
 					{
-					byte[] data = null;
+					byte[] data = new byte[52 * 16];
+					byte[] block = null;
 					ostatus = 1;
 					int data_index;
 					// we wont use blocksize to be more efficient as we are just reading 832 bytes
 					for (data_index = 0; data_index < 52 && ostatus > 0; data_index++)
 					{
-						ostatus = f.readnextblock(out data, 16); 
+						ostatus = f.readnextblock(out block, 16);
+						block.CopyTo(data, data_index * 16);
 					}
 					f.close();
 

@@ -90,6 +90,25 @@ namespace AutoUpdate.Tests
 			return kits.kits[(int)autoupdate_kits.OS.LINUX].checksum;
 		}
 
+		/* A peer that reads the request line, then resets the connection. */
+		static int ResettingPeer()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			new Thread(() =>
+			{
+				Socket peer = listener.AcceptSocket();
+				byte[] b = new byte[1];
+				while (peer.Receive(b) == 1 && b[0] != '\n')
+				{
+				}
+				peer.LingerState = new LingerOption(true, 0);
+				peer.Close();
+				listener.Stop();
+			}).Start();
+			return ((IPEndPoint)listener.LocalEndpoint).Port;
+		}
+
 		/* The requests that read no reply are served while the test goes on. */
 		string LogOnceItHas(params string[] texts)
 		{
@@ -150,6 +169,10 @@ namespace AutoUpdate.Tests
 			Assert.Equal(0, agent.Send_UPDATE_DATA(empty, "empty.tar", scratch, "", true, out status));
 			Assert.Equal("Patch File 0 bytes: " + empty, status);
 
+			PatcherSocket resetting = new PatcherSocket("localhost", "127.0.0.1", ResettingPeer());
+			Assert.Equal(0, resetting.Send_UPDATE_DATA(kit, "reset.tar", scratch, Checksum(kit), true, out status));
+			Assert.Contains("reset", status);
+
 			string log = agent.GetUpdateScriptLog();
 			Assert.Contains("UPDATE_DATA linux.tar 1300 bytes: PASS", log);
 			Assert.Contains("UPDATE_DATA bad.tar 1300 bytes: FAIL", log);
@@ -162,6 +185,8 @@ namespace AutoUpdate.Tests
 			Assert.Null(agent.Send_UPDATE_DATA_STREAM(kit, "stream.tar"));
 			LogOnceItHas("UPDATE_DATA stream.tar");
 			Assert.Equal(File.ReadAllBytes(kit), File.ReadAllBytes(Path.Combine(agents.folder, "stream.tar")));
+
+			Assert.Contains("refused", new PatcherSocket("localhost", Agents.FreePort()).Send_UPDATE_DATA_STREAM(kit, "none.tar"));
 		}
 
 		[Fact]
@@ -170,6 +195,10 @@ namespace AutoUpdate.Tests
 			string conf = Path.Combine(Agents.TempFolder(), "agent.conf");
 			File.WriteAllText(conf, "port=7000\nlog=on\n");
 			Assert.Equal("17\r\nport=7000\nlog=on\n", agent.GetConfData(conf));
+
+			string longer = new string('x', 1500);
+			File.WriteAllText(conf, longer);
+			Assert.Equal("1500\r\n" + longer, agent.GetConfData(conf));
 		}
 
 		[Fact]

@@ -16,6 +16,10 @@ namespace AutoUpdate.Tests
 			Assert.NotEqual(File.ReadAllBytes(plain), File.ReadAllBytes(plain + ".enc"));
 			Assert.Equal(1, f.DecodeFile(plain + ".enc", plain + ".dec"));
 			Assert.Equal(File.ReadAllBytes(plain), File.ReadAllBytes(plain + ".dec"));
+
+			/* An output file that is already there is left as it is. */
+			Assert.Equal(0, f.EncodeFile(plain, plain + ".dec"));
+			Assert.Equal(File.ReadAllBytes(plain), File.ReadAllBytes(plain + ".dec"));
 		}
 	}
 }
