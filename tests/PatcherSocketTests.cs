@@ -109,14 +109,15 @@ namespace AutoUpdate.Tests
 			return ((IPEndPoint)listener.LocalEndpoint).Port;
 		}
 
-		/* The requests that read no reply are served while the test goes on. */
+		/* The requests that read no reply are served while the test goes on; until then the log
+		 * may still be empty, which comes back as null. */
 		string LogOnceItHas(params string[] texts)
 		{
-			string log = agent.GetUpdateScriptLog();
+			string log = agent.GetUpdateScriptLog() ?? "";
 			for (int i = 0; i < 50 && !texts.All(log.Contains); i++)
 			{
 				Thread.Sleep(100);
-				log = agent.GetUpdateScriptLog();
+				log = agent.GetUpdateScriptLog() ?? "";
 			}
 			return log;
 		}
