@@ -57,7 +57,7 @@ namespace AutoUpdate
 		public string kit_windows;
 		private System.Windows.Forms.Button button1;
 		private System.Windows.Forms.Button button_ROOT;
-		private System.Windows.Forms.TextBox textBox1;
+		private System.Windows.Forms.TextBox textBox_ROOT;
 		/// <summary>
 		/// Required designer variable.
 		/// </summary>
@@ -126,7 +126,7 @@ namespace AutoUpdate
 			this.button_OK = new System.Windows.Forms.Button();
 			this.button_CANCEL = new System.Windows.Forms.Button();
 			this.button_ROOT = new System.Windows.Forms.Button();
-			this.textBox1 = new System.Windows.Forms.TextBox();
+			this.textBox_ROOT = new System.Windows.Forms.TextBox();
 			this.groupBox_KITS.SuspendLayout();
 			this.SuspendLayout();
 			// 
@@ -357,19 +357,19 @@ namespace AutoUpdate
 			this.button_ROOT.Text = "Select Root...";
 			this.button_ROOT.Click += new System.EventHandler(this.button_ROOT_Click);
 			// 
-			// textBox1
+			// textBox_ROOT
 			// 
-			this.textBox1.Location = new System.Drawing.Point(24, 16);
-			this.textBox1.Name = "textBox1";
-			this.textBox1.Size = new System.Drawing.Size(360, 20);
-			this.textBox1.TabIndex = 4;
-			this.textBox1.Text = "";
+			this.textBox_ROOT.Location = new System.Drawing.Point(24, 16);
+			this.textBox_ROOT.Name = "textBox_ROOT";
+			this.textBox_ROOT.Size = new System.Drawing.Size(360, 20);
+			this.textBox_ROOT.TabIndex = 4;
+			this.textBox_ROOT.Text = "";
 			// 
 			// UpdateKitsForm
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(656, 414);
-			this.Controls.Add(this.textBox1);
+			this.Controls.Add(this.textBox_ROOT);
 			this.Controls.Add(this.button_ROOT);
 			this.Controls.Add(this.button_CANCEL);
 			this.Controls.Add(this.button_OK);
@@ -395,7 +395,7 @@ namespace AutoUpdate
 		private void setup(string path)
 		{
 			// set the text box here
-			textBox1.Text = path;
+			textBox_ROOT.Text = path;
 			kit_root = path;
 
 			textBox_AIX.Text = path+"\\finditagent_update_aix.tar";
@@ -617,10 +617,9 @@ namespace AutoUpdate
 			// Browse dialogs still open at the constructor's path.
 			if(fbrowse.ShowDialog() == DialogResult.OK)
 			{
-				FileInfo info = fbrowse.info;
-				textBox1.Text = fbrowse.fullPath;
-				setup(textBox1.Text);
-				kit_root = textBox1.Text;
+				textBox_ROOT.Text = fbrowse.fullPath;
+				setup(textBox_ROOT.Text);
+				kit_root = textBox_ROOT.Text;
 			}
 			// Puts back the cursor that was saved before the folder dialog, whether or not a
 			// folder was chosen.
