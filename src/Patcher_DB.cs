@@ -65,7 +65,7 @@ namespace AutoUpdate
 			catch (Exception e) 
 			{
 				// The query text is appended so the user can see which statement failed.
-				MessageBox.Show(e.Message.ToString()+" "+qstr, "Db Error",MessageBoxButtons.OK,MessageBoxIcon.Warning);
+				MessageBox.Show(e.Message+" "+qstr, "Db Error",MessageBoxButtons.OK,MessageBoxIcon.Warning);
 				return 0; 
 			}
 			// is_connected is set only after a successful fill and is never cleared here.
@@ -89,7 +89,7 @@ namespace AutoUpdate
 			}
 			catch (Exception e) 
 			{
-				MessageBox.Show(e.Message.ToString()+" "+qstr, "Db Error",MessageBoxButtons.OK,MessageBoxIcon.Warning);
+				MessageBox.Show(e.Message+" "+qstr, "Db Error",MessageBoxButtons.OK,MessageBoxIcon.Warning);
 				return 0; 
 			}
 			is_connected = true;
@@ -112,7 +112,7 @@ namespace AutoUpdate
 			}
 			catch (Exception e) 
 			{
-				MessageBox.Show(e.Message.ToString()+" "+qstr, "Db Error",MessageBoxButtons.OK,MessageBoxIcon.Warning);
+				MessageBox.Show(e.Message+" "+qstr, "Db Error",MessageBoxButtons.OK,MessageBoxIcon.Warning);
 				return 0; 
 			}
 			is_connected = true;
