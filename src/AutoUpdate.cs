@@ -104,31 +104,31 @@ namespace AutoUpdate
 
 
         /* Send command to retrieve Monitor Agent PATCH ID */
-        public int get_agent_patch_id(out string strVersion)
+        public int get_agent_patch_id(out string strPatchId)
         {
-            strVersion = null;
+            strPatchId = null;
 
-            int ret = SendRequest("GET_AGENT_PATCH_ID\r\n", out strVersion);
+            int ret = SendRequest("GET_AGENT_PATCH_ID\r\n", out strPatchId);
             return ret;
         }
 
 
         /* Send command to retrieve Monitor Agent RELEASE */
-        public int get_agent_release(out string strVersion)
+        public int get_agent_release(out string strRelease)
         {
-            strVersion = null;
+            strRelease = null;
 
-            int ret = SendRequest("GET_AGENT_RELEASE\r\n", out strVersion);
+            int ret = SendRequest("GET_AGENT_RELEASE\r\n", out strRelease);
             return ret;
         }
 
         /* Send command to retrieve Monitor Agent RELEASE with status */
-        public int get_agent_release(out string strVersion, out string strReturn)
+        public int get_agent_release(out string strRelease, out string strReturn)
         {
-            strVersion = null;
+            strRelease = null;
 
-            int ret = SendRequest("GET_AGENT_RELEASE\r\n", out strVersion, out strReturn);
-            Console.WriteLine("GAV V = " + strVersion + " R = " + strReturn);
+            int ret = SendRequest("GET_AGENT_RELEASE\r\n", out strRelease, out strReturn);
+            Console.WriteLine("GAV V = " + strRelease + " R = " + strReturn);
             return ret;
         }
 
@@ -257,7 +257,7 @@ namespace AutoUpdate
                                     out string str_status)
         {
             string retstr = null;
-            string remote_file_name;
+            string update_header;
             str_status    = "Updating";
 
             Console.WriteLine("Send Update Data....");
@@ -295,13 +295,13 @@ namespace AutoUpdate
             /* form the update data header */
             if ((scratchDir != null) && (scratchDir.Trim().Length > 0))
             {
-                remote_file_name = "<UPDATE_DATA> " + remote_file + " " + file_size + " " + checksum + " \"" + scratchDir + "\"\r\n";
+                update_header = "<UPDATE_DATA> " + remote_file + " " + file_size + " " + checksum + " \"" + scratchDir + "\"\r\n";
             }
             else
             {
-                remote_file_name = "<UPDATE_DATA> " + remote_file + " " + file_size + " " + checksum +  "\r\n";
+                update_header = "<UPDATE_DATA> " + remote_file + " " + file_size + " " + checksum +  "\r\n";
             }
-            SendBytes  = ASCII.GetBytes(remote_file_name);
+            SendBytes  = ASCII.GetBytes(update_header);
 
 
             /* Send connection request */
@@ -491,9 +491,9 @@ namespace AutoUpdate
 
                     /* form the update data header */
                     string checksum        = "checksum_value_here";
-                    string remote_file_def = "<UPDATE_DATA> " + remote_file + " " + file_size+ " " + checksum + "\r\n";
+                    string update_header = "<UPDATE_DATA> " + remote_file + " " + file_size+ " " + checksum + "\r\n";
 
-                    SendBytes = ASCII.GetBytes(remote_file_def);
+                    SendBytes = ASCII.GetBytes(update_header);
 
                     /* Send connection request */
                     ns.Write(SendBytes, 0, SendBytes.Length);
