@@ -98,8 +98,7 @@ namespace AutoUpdate
         {
             strVersion = null;
 
-            int ret = SendRequest("GET_AGENT_VERSION\r\n", out strVersion);
-            return ret;
+            return SendRequest("GET_AGENT_VERSION\r\n", out strVersion);
         }
 
 
@@ -108,8 +107,7 @@ namespace AutoUpdate
         {
             strPatchId = null;
 
-            int ret = SendRequest("GET_AGENT_PATCH_ID\r\n", out strPatchId);
-            return ret;
+            return SendRequest("GET_AGENT_PATCH_ID\r\n", out strPatchId);
         }
 
 
@@ -118,8 +116,7 @@ namespace AutoUpdate
         {
             strRelease = null;
 
-            int ret = SendRequest("GET_AGENT_RELEASE\r\n", out strRelease);
-            return ret;
+            return SendRequest("GET_AGENT_RELEASE\r\n", out strRelease);
         }
 
         /* Send command to retrieve Monitor Agent RELEASE with status */
@@ -518,7 +515,7 @@ namespace AutoUpdate
 
                     int number_sent_block = 0;                    
                     ret = 0;
-                    for (i = 0; i < (int) block_count; i++)
+                    for (i = 0; i < block_count; i++)
                     {
                         ret = file_patch.readnextblock(out sendBuf, DATA_PACKET_SIZE);
                         if (ret > 0)
@@ -599,8 +596,7 @@ namespace AutoUpdate
 
             Sendbytes = ASCII.GetBytes("<GET_UPDATE_SCRIPT_LOGFILE>\r\n\r\n");
 
-            int bytes_sent        = 0;
-            bytes_sent = s.Send(Sendbytes, Sendbytes.Length, 0);
+            s.Send(Sendbytes, Sendbytes.Length, 0);
 
             int byte_recv;
             while ((byte_recv = s.Receive(b)) > 0)
@@ -845,8 +841,7 @@ namespace AutoUpdate
                 /* recieve the file data, up to the end of the connection */
                 while ((total_file_bytes_recv = s.Receive(b_file, DATA_PACKET_SIZE, 0)) > 0)
                 {
-                    string s_file = (ASCII.GetString(b_file, 0, total_file_bytes_recv));
-                    recvBuffer += s_file;
+                    recvBuffer += ASCII.GetString(b_file, 0, total_file_bytes_recv);
                 }
             }
             catch (Exception e3)
